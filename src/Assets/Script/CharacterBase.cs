@@ -633,7 +633,7 @@ public class CharacterBase : MonoBehaviour
         if (str.Contains("readFromFlags("))
         {
             string[] args = ArgsParser(str);
-            PlayerData.Instance.ReadFromFlags(int.Parse(args[0])); 
+            targetAnimator.SetInteger(intParamName, PlayerData.Instance.ReadFromFlags(int.Parse(args[0])) ? 1 : 0); 
         }
 
 

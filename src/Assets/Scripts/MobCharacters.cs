@@ -67,11 +67,11 @@ public class MobCharacters : CharacterBase
         int knowledgeColor = Random.Range(0, 100);
         if (obakaColors.Contains(colornum))
         {
-            knowledge -= 20;
+            knowledgeColor -= 20;
         }
         if (kasikoiColors.Contains(colornum))
         {
-            knowledge += 20;
+            knowledgeColor += 20;
         }
         if (knowledgeColor < 20)
         {

@@ -313,8 +313,6 @@ public class PlayerData : MonoBehaviour
         if (!isLoaded) return;
         UpdateCharacterJsons();
         //exchangeF
-        if (Data.ContainsKey("flags"))
-        {
             if (Data.ContainsKey("flags"))
             {
                 Data["flags"] = JsonMapper.ToJson(flags);
@@ -324,7 +322,6 @@ public class PlayerData : MonoBehaviour
                 var a = JsonMapper.ToJson(flags);
                 Data.Add("flags", JsonMapper.ToJson(flags));
             }
-        }
         //userF
         if (Data.ContainsKey("user"))
         {
