@@ -24,7 +24,20 @@ public class SaveDataWindow : MonoBehaviour
             saveButtons[i].onClick.AddListener(() => Save(num));
             loadButtons[i].onClick.AddListener(() => Load(num));
             deleteButtons[i].onClick.AddListener(() => Delete(num));
+            SetLabel(saveButtons[i], "save");
+            SetLabel(loadButtons[i], "load");
+            SetLabel(deleteButtons[i], "delete");
             Show(num);
+        }
+    }
+
+    //ボタンのラベルをマスタの文言にする
+    void SetLabel(Button button, string key)
+    {
+        Text label = button.GetComponentInChildren<Text>();
+        if (label != null)
+        {
+            label.text = MasterData.instance.textConstMaster[key].text;
         }
     }
 
@@ -34,7 +47,7 @@ public class SaveDataWindow : MonoBehaviour
         Dictionary<string, string> meta = PlayerData.Instance.getMeta(num);
         if (meta == null)
         {
-            slotTexts[num - 1].text = num + " : No Data";
+            slotTexts[num - 1].text = num + " : " + MasterData.instance.textConstMaster["noData"].text;
             return;
         }
 
