@@ -13,11 +13,6 @@ namespace UnityEngine.Events
         readonly List<(Object target, string method, object argument)> persistent = new List<(Object, string, object)>();
 
         public void AddListener(UnityAction call) { listeners.Add(call); }
-        public void RemoveListener(UnityAction call) { listeners.Remove(call); }
-
-        // As in Unity, only the runtime listeners go.
-        public void RemoveAllListeners() { listeners.Clear(); }
-
         // The stand-in's own: what Unity's inspector would store. A method of the target (public or private, 0 or 1
         // argument); for a GameObject without such a method, a SendMessage to its components.
         public void AddPersistentListener(Object target, string methodName, object argument = null)

@@ -12,7 +12,6 @@ namespace UnityEngine
         public float m30, m31, m32, m33;
 
         public static Matrix4x4 identity => FromArray(new float[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 });
-        public static Matrix4x4 zero => new Matrix4x4();
 
         // Row-major copy of the 16 values, and back.
         float[] ToArray() => new float[] { m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33 };
@@ -44,50 +43,9 @@ namespace UnityEngine
             return FromArray(c);
         }
 
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            Vector3 v = MultiplyPoint3x4(p);
-            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
-            return w != 0f && w != 1f ? v / w : v;
-        }
-
         public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
             m00 * p.x + m01 * p.y + m02 * p.z + m03,
             m10 * p.x + m11 * p.y + m12 * p.z + m13,
             m20 * p.x + m21 * p.y + m22 * p.z + m23);
-
-        // Gauss-Jordan elimination with partial pivoting; zero when not invertible (as Unity).
-        public Matrix4x4 inverse
-        {
-            get
-            {
-                double[,] m = new double[4, 8];
-                float[] a = ToArray();
-                for (int r = 0; r < 4; r++)
-                {
-                    for (int c = 0; c < 4; c++) m[r, c] = a[r * 4 + c];
-                    m[r, 4 + r] = 1;
-                }
-                for (int c = 0; c < 4; c++)
-                {
-                    int p = c;
-                    for (int r = c + 1; r < 4; r++) if (Math.Abs(m[r, c]) > Math.Abs(m[p, c])) p = r;
-                    if (Math.Abs(m[p, c]) < 1e-12) return zero;
-                    for (int k = 0; k < 8; k++) { double t = m[c, k]; m[c, k] = m[p, k]; m[p, k] = t; }
-                    double d = m[c, c];
-                    for (int k = 0; k < 8; k++) m[c, k] /= d;
-                    for (int r = 0; r < 4; r++)
-                    {
-                        if (r == c || m[r, c] == 0) continue;
-                        double f = m[r, c];
-                        for (int k = 0; k < 8; k++) m[r, k] -= f * m[c, k];
-                    }
-                }
-                float[] inv = new float[16];
-                for (int r = 0; r < 4; r++)
-                    for (int c = 0; c < 4; c++) inv[r * 4 + c] = (float)m[r, 4 + c];
-                return FromArray(inv);
-            }
-        }
     }
 }

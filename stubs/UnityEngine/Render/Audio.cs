@@ -23,7 +23,6 @@ namespace UnityEngine
 
         public void Play() { playing = true; paused = false; }
         public void Pause() { paused = true; }
-        public void UnPause() { paused = false; }
         public void Stop() { playing = false; paused = false; }
 
         public void PlayOneShot(AudioClip clip, float volumeScale = 1f)

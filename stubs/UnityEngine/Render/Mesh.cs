@@ -21,8 +21,6 @@ namespace UnityEngine
             set { triangleList = value == null ? new int[0] : (int[])value.Clone(); }
         }
 
-        public int vertexCount { get { return vertexList.Length; } }
-
         // Replaces this mesh by every given mesh, its vertices moved by the instance's matrix.
         public void CombineMeshes(CombineInstance[] combine)
         {
