@@ -70,15 +70,21 @@ public class CharacterTests : TestBase
         Assert.Equal(endZ, c.transform.localPosition.z, 4);
     }
 
+    // An inactive player for the character to chase or face, and the character's chaser.
+    static void PlayerAt(CharacterBase c, Vector3 position)
+    {
+        var playerObj = new GameObject("Player");
+        playerObj.SetActive(false);
+        playerObj.transform.position = position;
+        GameScene.instance.player = playerObj.AddComponent<Player>();
+        c.chaser = new GameObject("Chaser").AddComponent<TargetChaser>();
+    }
+
     [Fact]
     public void ChasePlayer_FollowsUntilTheTimeLimitThenEnds()
     {
         CharacterBase c = Character(Vector3.zero);
-        var playerObj = new GameObject("Player");
-        playerObj.SetActive(false);
-        playerObj.transform.position = new Vector3(0, 0, 50);
-        GameScene.instance.player = playerObj.AddComponent<Player>();
-        c.chaser = new GameObject("Chaser").AddComponent<TargetChaser>();
+        PlayerAt(c, new Vector3(0, 0, 50));
         Host.Step(1);
         c.Call_C("chasePlayer(1)", "p");
         Host.Step(30);
@@ -93,11 +99,7 @@ public class CharacterTests : TestBase
     public void FaceToPlayer_TurnsWithoutWalkingThenGoesNext()
     {
         CharacterBase c = Character(Vector3.zero, yaw: 180f);
-        var playerObj = new GameObject("Player");
-        playerObj.SetActive(false);
-        playerObj.transform.position = new Vector3(20, 0, 0);
-        GameScene.instance.player = playerObj.AddComponent<Player>();
-        c.chaser = new GameObject("Chaser").AddComponent<TargetChaser>();
+        PlayerAt(c, new Vector3(20, 0, 0));
         Host.Step(1);
         c.Call_C("faceToPlayer()", "p");
         Host.Step(20);
