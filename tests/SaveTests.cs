@@ -69,11 +69,12 @@ public class SaveTests : TestBase
     public void SaveDataWindow_ShowsNameWorldAndPlayTimeOfASavedSlot()
     {
         Scenes.Start("JA_JP");
-        Data.Save(1);   // saved once before: a new slot's first Save puts no PlayerName in the meta
         Data.RegistToUser("PlayerName", "Alice");
         OpenSaveLoad();
-        Scenes.Click("Save3");
+        Scenes.Click("Save3");   // the first save of the loaded slot
         Assert.Matches(@"^3 : Alice  はじまりの町  0:00:0\d$", Slot(3));
+        Scenes.Click("Save2");   // the same frame: no play time counted twice
+        Assert.Equal(Data.getMeta(3)["playTime"], Data.getMeta(2)["playTime"]);
     }
 
     [Fact]

@@ -171,7 +171,6 @@ public class SceneTests : TestBase
     public void Job29_DayTimeRunsAndIsSavedAndRestoredWithLightControl()
     {
         Scenes.Start("JA_JP");
-        PlayerData.Instance.Save(1);   // slot 1 saved once before: a new slot's first Save records no dayTime
         GameScene.instance.dayTime = 1019.5f;
         Host.Step(60);
         Assert.InRange(GameScene.instance.dayTime, 1020.4f, 1020.6f);
@@ -181,6 +180,9 @@ public class SceneTests : TestBase
         Host.Clear();
         Scenes.Start("JA_JP");
         Assert.InRange(GameScene.instance.dayTime, 1020.5f, 1024f);
+        GameScene.instance.dayTime = 1439.5f;   // a new day begins at 0
+        Host.Step(60);
+        Assert.InRange(GameScene.instance.dayTime, 0.4f, 0.6f);
     }
 
     [Theory]

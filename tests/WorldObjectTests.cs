@@ -57,12 +57,13 @@ public class WorldObjectTests : TestBase
     [InlineData("below the default speed line", 1000f)]
     [InlineData("own parent", 1000f)]
     [InlineData("invincible target", 1000f)]
-    [InlineData("dead target", -1f)]
+    [InlineData("dead target", 0f)]
     [InlineData("trigger only", 993f)]
+    [InlineData("at rest, touching from the start", 1000f)]
     public void DamageArea_Rules(string situation, float hpAfter)
     {
         NewWorld();
-        CharacterBase target = Character(new Vector3(4, 0, 0), situation == "dead target" ? -1f : 1000f);
+        CharacterBase target = Character(new Vector3(4, 0, 0), situation == "dead target" ? 0f : 1000f);
         DamageArea area;
         if (situation == "trigger only")
         {
@@ -71,6 +72,7 @@ public class WorldObjectTests : TestBase
             Scenes.Set(area, "isTriggerOnly", true);
             Scenes.Set(area, "fixedDamage", 7f);
         }
+        else if (situation.StartsWith("at rest")) area = Area(new Vector3(4.5f, 0, 0), 0f);
         else area = Area(Vector3.zero, situation.StartsWith("below") ? 4f : 30f);
         if (situation == "own parent") area.parent = target.gameObject;
         Host.Step(1);

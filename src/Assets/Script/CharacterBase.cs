@@ -1291,7 +1291,7 @@ public class CharacterBase : MonoBehaviour
     //キャラクターにダメージを与える関数
     public virtual void AddDamage(float damage, Vector3 impact)
     {
-        if (HP < 0 || invincibleTime > 0)
+        if (HP <= 0 || invincibleTime > 0)
         {
             return;
         }

@@ -47,7 +47,7 @@ public class GameScene : SceneBase
         //プレイの1秒がゲーム内の1分
         if (lightControl)
         {
-            dayTime += Time.deltaTime;
+            dayTime = (dayTime + Time.deltaTime) % 1440;
         }
     }
 

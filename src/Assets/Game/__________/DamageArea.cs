@@ -18,6 +18,7 @@ public class DamageArea : MonoBehaviour
         {
             speedHanteiLine = 5f;
         }
+        beforePosition = this.transform.position;
     }
     void OnCollisionEnter(Collision collision)
     {

@@ -323,12 +323,12 @@ public class PlayerData : MonoBehaviour
                 Data.Add("flags", JsonMapper.ToJson(flags));
             }
         //userF
+        if (GameScene.instance&&GameScene.instance.lightControl)
+        {
+            RegistToUser("dayTime", (GameScene.instance.dayTime % 1440).ToString());
+        }
         if (Data.ContainsKey("user"))
         {
-            if (GameScene.instance&&GameScene.instance.lightControl)
-            {
-                RegistToUser("dayTime", (GameScene.instance.dayTime % 1440).ToString());
-            }
             Data["user"] = JsonMapper.ToJson(user);
         }
         else
@@ -412,6 +412,7 @@ public class PlayerData : MonoBehaviour
         else
         {
             meta.Add("playTime", playTime.ToString());
+            playTime = 0;
             if (user.ContainsKey("world"))
             {
                 meta.Add("world", user["world"]);
@@ -420,6 +421,7 @@ public class PlayerData : MonoBehaviour
             {
                 meta.Add("world", "0");
             }
+            meta.Add("PlayerName", user.ContainsKey("PlayerName") ? user["PlayerName"] : "-------");
             var a = JsonMapper.ToJson(meta);
             Data.Add("meta", JsonMapper.ToJson(meta));
         }
