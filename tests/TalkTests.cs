@@ -49,6 +49,7 @@ public class TalkTests : TestBase
         Host.Step();
         TextWindow reply = Windows().Single();
         Assert.Equal(("PlayerTalkWindow(Clone)", false), (reply.name, anim.GetBool("GoNext")));
+        Assert.DoesNotContain(reply.GetComponentsInChildren<Text>(), t => t.text == "[player]");
         reply.button.onClick.Invoke();
         reply.button.onClick.Invoke();
         Host.Step();
