@@ -64,15 +64,15 @@ public static class Program
                 return null;
             case "click":
                 if (words.Length < 2) return "click NAME";
-                string name = line.Substring(line.IndexOf(' ') + 1).Trim();
+                string name = line.Substring(words[0].Length).Trim();
                 if (!Scenes.Click(name)) return "no active button " + name;
                 Step(1);
                 return null;
             case "type":
                 if (words.Length < 3) return "type NAME TEXT";
-                string rest = line.Substring(line.IndexOf(' ') + 1).Trim();
-                string field = rest.Substring(0, rest.IndexOf(' '));
-                if (!Scenes.Type(field, rest.Substring(field.Length + 1).Trim())) return "no active input field " + field;
+                string rest = line.Substring(words[0].Length).Trim();
+                string field = words[1];
+                if (!Scenes.Type(field, rest.Substring(field.Length).Trim())) return "no active input field " + field;
                 Step(1);
                 return null;
             default:

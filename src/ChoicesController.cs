@@ -350,7 +350,10 @@ public class ChoicesController : MonoBehaviour
             buttonsList[currentListIndex].buttons[currentIndex].GetComponent<ChoiceReceptor>().OnChoice();
         }
 
-        pointer.transform.position = buttonsList[currentListIndex].buttons[currentIndex].transform.position;
+        if(pointer != null)
+        {
+            pointer.transform.position = buttonsList[currentListIndex].buttons[currentIndex].transform.position;
+        }
 
         successionChecker = nextCheckTime;
     }

@@ -185,11 +185,11 @@ public class InputManager : MonoBehaviour
         }
         else if (inputType == InputType.Click)
         {
-            return Input.GetMouseButtonDown(0) || action.GetState(hand) || Input.GetKey(KeyCode.Return);
+            return Input.GetMouseButtonDown(0) || action.GetStateDown(hand) || Input.GetKeyDown(KeyCode.Return);
         }
         else if (inputType == InputType.ClickUP)
         {
-            return Input.GetMouseButtonUp(0) || (!action.GetState(hand) && !Input.GetKey(KeyCode.Return));
+            return Input.GetMouseButtonUp(0) || action.GetStateUp(hand) || Input.GetKeyUp(KeyCode.Return);
         }
         else if (inputType == InputType.ResetVRPosition)
         {

@@ -35,6 +35,11 @@ public class AnimationTests : TestBase
         Assert.True(reopened && most[1] > 99f); // both eyes blinked
         Assert.True(most[2] > 50f && most[3] > 50f && most[4] == 0); // "a" then "i"
         Assert.Equal((0.5f, 6f), (heart.volume, heart.maxDistance));
+
+        idle.setLipsyncString("ーあ", 1f); // a long vowel with nothing before it: "a" still follows
+        float a = 0;
+        for (int i = 0; i < 30; i++, Host.Step()) a = face.GetBlendShapeWeight(2) > a ? face.GetBlendShapeWeight(2) : a;
+        Assert.True(a > 50f);
     }
 
     [Fact]
@@ -47,19 +52,20 @@ public class AnimationTests : TestBase
         var local = new GameObject().AddComponent<TargetChaser>().Set("maxDistance", 2f).Set("weight", 0.5f).Set("targetAxis", TargetChaser.Axis.all);
         (chaser.target, local.target, local.isLocalChase) = (target, target, true);
         var wrist = new GameObject().AddComponent<Wrist>().Set("target", elbow).Set("rate", 0.5f);
+        elbow.localRotation = Quaternion.Euler(0, 10, 0);
         var canceller = new GameObject().AddComponent<RotationCanceller>();
         (canceller.gazeTarget, canceller.target) = (gaze, body);
         Host.Step();
 
         target.position = new Vector3(20, 0, 0);
-        elbow.localRotation = Quaternion.Euler(0, 40, 0);
+        elbow.localRotation = Quaternion.Euler(0, -30, 0); // across 0 / 360
         gaze.position = new Vector3(1, 0, 2);
         gaze.rotation = Quaternion.Euler(0, 90, 0);
         Host.Step();
 
         Assert.True(Vector3.Distance(Vector3.right, head.transform.forward) < 0.01f);
         Assert.Equal((new Vector3(20, 0, 0), new Vector3(1, 0, 0)), (chaser.transform.position, local.transform.localPosition));
-        Assert.Equal(20f, wrist.transform.localEulerAngles.y, 2);
+        Assert.Equal(340f, wrist.transform.localEulerAngles.y, 2);
         Assert.Equal(new Vector3(-1, 0, -2), body.position);
         Assert.Equal(270f, body.eulerAngles.y, 1);
     }
@@ -85,6 +91,9 @@ public class AnimationTests : TestBase
         Assert.False(collider.gameObject.activeSelf);
         Host.Step(11);
         Assert.Equal((true, 3, Vector3.one * 0.5f), (collider.gameObject.activeSelf, collider.sharedMesh.vertices.Length, collider.transform.localScale));
+        Mesh first = collider.sharedMesh;
+        Host.Step(30);
+        Assert.True(first == null && collider.sharedMesh != null); // the rebake destroys the mesh before it
     }
 
     [Fact]

@@ -15,11 +15,11 @@ public class CityTests : TestBase
     }
 
     // A 200 x 200 city: 2 x 2 chunks of 100, 100 x 100 tiles of one triangle each.
-    static CityCreator Build(int seed)
+    static CityCreator Build(int seed, int size = 200)
     {
         new GameObject("world").AddComponent<GameScene>();
         var city = new GameObject("city").AddComponent<CityCreator>();
-        (city.seed, city.width, city.hight) = (seed, 200, 200);
+        (city.seed, city.width, city.hight) = (seed, size, size);
         (city.fieldParentPrefab, city.loadPrefab1, city.StructureRoot) = (Asset("chunk"), Asset("tile"), new GameObject("structures").transform);
         city.loadPrefab1.AddComponent<MeshFilter>().sharedMesh = new Mesh { vertices = new[] { Vector3.zero, Vector3.right, Vector3.forward }, triangles = new[] { 0, 1, 2 } };
         city.Structurs = new List<StructureBase> { House("house", 4, 4), House("shop", 6, 4) };
@@ -52,6 +52,13 @@ public class CityTests : TestBase
         Assert.Contains(houses, h => Mathf.Abs(h.transform.eulerAngles.y - 180) > 1); // along a road, not a gap filler
         Assert.All(houses, h => Assert.Equal(city.transform, h.transform.parent.parent)); // in chunk parents
         Assert.Equal(houses.Length + city.StructureRoot.GetComponentsInChildren<StructureBase>().Length, GameScene.instance.AskStructureWithTag(null).Count);
+    }
+
+    [Fact]
+    public void AMapNotAMultipleOf100GetsChunksForItsRest()
+    {
+        CityCreator city = Build(42, 150);
+        Assert.Equal(4, city.GetComponentsInChildren<MeshFilter>().Count(f => f.transform.parent == city.transform && f.GetComponent<MeshRenderer>().material.name == "road"));
     }
 
     [Fact]

@@ -40,10 +40,11 @@ public class DataTests : TestBase
     [Fact]
     public void MobTextIsTheMobsOwnAndTheCommonOnesForItsKnowledgeAndFriendliness()
     {
-        Host.Register("Master/MobTextMaster", new TextAsset("41020001,own,self,0\n12000001,k2f1,self,0\n15000001,k5f1,self,0\n52000001,k2f5,self,0\n13000001,k3f1,self,0\n22000001,k2f2,self,0"));
+        // id: character, friendliness, knowledge, event, line; the file ends with a newline
+        Host.Register("Master/MobTextMaster", new TextAsset("2100020001,own,self,0\n12000001,k2f1,self,0\n15000001,k5f1,self,0\n52000001,k2f5,self,0\n13000001,k3f1,self,0\n22000001,k2f2,self,0\n21000001,k1f2,self,0\n"));
 
-        var texts = Masters(MasterData.Langage.JA_JP).getCurrentMobText(41, 2, 1);
+        var texts = Masters(MasterData.Langage.JA_JP).getCurrentMobText(21, 2, 1);
 
-        Assert.Equal(new[] { 41020001, 12000001, 15000001, 52000001 }, texts.Keys);
+        Assert.Equal(new[] { 2100020001, 12000001, 15000001, 52000001 }, texts.Keys);
     }
 }

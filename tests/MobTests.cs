@@ -146,6 +146,9 @@ public class MobTests : TestBase
         Assert.True(Anim(mob).GetBool("GoNext"));
         mob.Call_C("toCharacterForMob(friend)", "p");
         Assert.Same(friend.gameObject, mob.goalObject);
+        Anim(mob).SetBool("GoNext", false);
+        mob.Call_C("toCharacterForMob(friend)", "p");   // the only friend is already the goal
+        Assert.True(Anim(mob).GetBool("GoNext"));
     }
 
     [Fact]
@@ -181,6 +184,6 @@ public class MobTests : TestBase
         MobCharacters mob = Mob(new Vector3(0, 0, 10));
         Host.Step(1);
         mob.AddDamage(10f, new Vector3(x, y, z));
-        Assert.Equal(state, Anim(mob).GetInteger("DamageState"));
+        Assert.Equal((state, -9f), (Anim(mob).GetInteger("DamageState"), mob.HP));
     }
 }

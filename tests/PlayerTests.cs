@@ -340,6 +340,19 @@ public class PlayerTests : TestBase
         Assert.Equal(afterLookingAway, Read());
     }
 
+    [Fact]
+    public void RayReceiver_StayCountsOneLookNotSeparateOnes()
+    {
+        Start();
+        Animator a = Receiver(RayRaceiver.Timing.OnStay, RayRaceiver.ParamType.floatType, "1.5");
+        Host.Step(20);
+        Hold(1, KeyCode.E);
+        Host.Step(70);   // more than a second away: it has left
+        Hold(1, KeyCode.Q);
+        Host.Step(18);
+        Assert.Equal(0f, a.GetFloat("Hover"));
+    }
+
     // ---- job 26: VR pointer ----
 
     [Fact]
@@ -358,6 +371,29 @@ public class PlayerTests : TestBase
         Host.Release(KeyCode.Return);
         Host.Step(2);
         Assert.Equal(1, clicks);
+
+        Host.Press(KeyCode.Return);
+        Hold(1, KeyCode.E);   // pointing away from the button, then releasing: nothing is clicked
+        Host.Release(KeyCode.Return);
+        Host.Step(2);
+        Assert.Equal(1, clicks);
+    }
+
+    class ClickProbe : MonoBehaviour
+    {
+        public string seen = "";
+        void Update() => seen += (InputManager.instance.AskInput(InputManager.InputType.Click) ? "C" : "") + (InputManager.instance.AskInput(InputManager.InputType.ClickUP) ? "U" : "") + ".";
+    }
+
+    [Fact]
+    public void ClickIsOnlyTheFrameOfThePressAndClickUpOnlyTheFrameOfTheRelease()
+    {
+        Start();
+        var probe = new GameObject("probe").AddComponent<ClickProbe>();
+        Host.Step();
+        Hold(3, KeyCode.Return);
+        Host.Step();
+        Assert.Equal(".C...U..", probe.seen);
     }
 
     [Theory]

@@ -84,15 +84,14 @@ public class SaveTests : TestBase
         Host.Step();
         Data.Save(1);   // nothing loaded yet: nothing written
         Assert.Equal("", SaveFile);
-        Data.Load(1);   // an empty file: slot 1 begins in world 1
-        Assert.Equal("1", Data.GetFromUser("world"));
+        Data.firstWorldNum = 2;
+        Data.Load(2);   // an empty file: slot 2 begins in the first world
+        Assert.Equal((2, "2"), (Data.DataNum, Data.GetFromUser("world")));
         Assert.Equal("true", Data.GetFromUser("jump"));
-        Assert.Null(Data.getMeta(1));
+        Assert.Null(Data.getMeta(2));
         Data.WriteToFlags(4, true);
-        Data.RegistToUser("world", "2");
         Data.Save(2);
 
-        Data.firstWorldNum = 2;
         Data.Load(3);   // a slot not in the file: new data in the first world
         Assert.Equal(3, Data.DataNum);
         Assert.Equal("2", Data.GetFromUser("world"));

@@ -134,6 +134,7 @@ public class SceneTests : TestBase
     [InlineData(ActivateTrigger.switchtype.Toggle, ActivateTrigger.Timing.OnExit, 6, 2, true, true, false)]
     [InlineData(ActivateTrigger.switchtype.Active, ActivateTrigger.Timing.OnStay, 6, 20, false, false, false)]
     [InlineData(ActivateTrigger.switchtype.Active, ActivateTrigger.Timing.OnStay, 6, 40, false, false, true)]
+    [InlineData(ActivateTrigger.switchtype.Toggle, ActivateTrigger.Timing.OnStay, 6, 60, false, false, true)]
     public void ActivateTrigger_OperationsTimingsAndLayer(ActivateTrigger.switchtype op, ActivateTrigger.Timing timing,
         int layer, int frames, bool exit, bool before, bool after)
     {
@@ -165,6 +166,22 @@ public class SceneTests : TestBase
         Host.Step();
         Visit(new Vector3(50, 50, 50), layer, frames, exit);
         Assert.Equal(world, PlayerData.Instance.GetFromUser("world"));
+    }
+
+    [Fact]
+    public void EventTrigger_StayIsNotResetByAnotherObjectPassingThrough()
+    {
+        Scenes.Start("JA_JP");
+        var trigger = Box("Trigger", new Vector3(50, 50, 50)).AddComponent<EventTrigger>();
+        Scenes.Set(trigger, "sceneNum", 2);
+        Scenes.Set(trigger, "timing", EventTrigger.Timing.OnStay);
+        Scenes.Set(trigger, "stayDuratyion", 0.5f);
+        Host.Step();
+        Box("Mover", new Vector3(50, 50, 50), false, 6);
+        Host.Step(20);
+        Visit(new Vector3(50, 50, 50), 0, 2, true);
+        Host.Step(18);
+        Assert.Equal("2", PlayerData.Instance.GetFromUser("world"));
     }
 
     [Fact]

@@ -92,6 +92,8 @@ public class UiTests : TestBase
         Host.SetAxis("Fire1", 1);
         Host.Step(15);
         c.choiceMode = Mode.vector;
+        c.pointer = null;
+        c.Jump(0, 0, 0); // a vector controller needs no pointer
         Tap(KeyCode.UpArrow);
         Assert.Equal(new object[] { Vector2.left, "enter", Vector2.up }, ear.heard);
     }

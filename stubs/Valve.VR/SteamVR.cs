@@ -26,6 +26,7 @@ namespace Valve.VR
     public class SteamVR_Action_Boolean
     {
         readonly Dictionary<SteamVR_Input_Sources, bool> states = new Dictionary<SteamVR_Input_Sources, bool>();
+        readonly Dictionary<SteamVR_Input_Sources, int> changedFrames = new Dictionary<SteamVR_Input_Sources, int>();
 
         // Any: true when the action is held on any source.
         public bool GetState(SteamVR_Input_Sources inputSource)
@@ -35,9 +36,28 @@ namespace Valve.VR
             return states.TryGetValue(inputSource, out state) && state;
         }
 
-        // The stand-in's own: the host holds or releases the action on a source.
+        // Down and up: true in the frame that sees the change only.
+        public bool GetStateDown(SteamVR_Input_Sources inputSource)
+        {
+            return GetState(inputSource) && ChangedThisFrame(inputSource);
+        }
+
+        public bool GetStateUp(SteamVR_Input_Sources inputSource)
+        {
+            return !GetState(inputSource) && ChangedThisFrame(inputSource);
+        }
+
+        bool ChangedThisFrame(SteamVR_Input_Sources inputSource)
+        {
+            if (inputSource == SteamVR_Input_Sources.Any) return changedFrames.ContainsValue(Time.frameCount);
+            int frame;
+            return changedFrames.TryGetValue(inputSource, out frame) && frame == Time.frameCount;
+        }
+
+        // The stand-in's own: the host holds or releases the action on a source between frames; the next frame sees it.
         public void SetState(SteamVR_Input_Sources inputSource, bool state)
         {
+            if (GetState(inputSource) != state) changedFrames[inputSource] = Time.frameCount + 1;
             states[inputSource] = state;
         }
     }

@@ -47,8 +47,11 @@ public class ActivateTrigger : MonoBehaviour
                 }
                 break;
             case Timing.OnStay:
-                stayTimer = 0;
-                isStay = true;
+                if (other.gameObject.layer == 6)
+                {
+                    stayTimer = 0;
+                    isStay = true;
+                }
                 break;
             default:break;
         }
@@ -60,12 +63,14 @@ public class ActivateTrigger : MonoBehaviour
         if (other.gameObject.layer == 6 && stayTimer>stayDuratyion)
         {
             SetParam();
+            stayTimer = 0;
+            isStay = false;
         }
     }
     public void OnTriggerExit(Collider other)
     {
         Debug.Log(other.gameObject.layer);
-         if (timing == Timing.OnStay)
+         if (timing == Timing.OnStay && other.gameObject.layer == 6)
         {
             isStay = false;
             return;

@@ -430,6 +430,11 @@ public class CharacterBase : MonoBehaviour
         {
             string[] args = ArgsParser(str);
             var b = SarchTaggedStructure(args[0]);
+            if (b == null)
+            {
+                targetAnimator.SetBool("GoNext", true);
+                return;
+            }
 
 
             //探知機にターゲットをセット
@@ -453,6 +458,10 @@ public class CharacterBase : MonoBehaviour
         {
             string[] args = ArgsParser(str);
             var b = SarchTaggedStructure(args[0]);
+            if (b == null)
+            {
+                return;
+            }
 
 
             //探知機にターゲットをセット
@@ -496,6 +505,11 @@ public class CharacterBase : MonoBehaviour
         {
             string[] args = ArgsParser(str);
             var b = SarchTaggedCharacter(args[0]);
+            if (b == null)
+            {
+                targetAnimator.SetBool("GoNext", true);
+                return;
+            }
 
 
             //探知機にターゲットをセット
@@ -692,6 +706,7 @@ public class CharacterBase : MonoBehaviour
             string[] args = ArgsParser(str);
 
             GameObject t_gazeObj = new GameObject("PlayerDieGaze");
+            t_gazeObj.transform.SetParent(transform);
 
             var t_animatorParamAsync = t_gazeObj.AddComponent<AnimationParamAsynchronousProcess>();
             t_animatorParamAsync.updateAction = () =>

@@ -368,6 +368,11 @@ public class IdleControl : MonoBehaviour
 		if(lipsyncIndex == 7)
 		{
 			lipsyncIndex = beforeLipsyncIndex;
+			//伸ばす前の音がなければ口は閉じたまま
+			if(lipsyncIndex == -1)
+			{
+				return;
+			}
 		}
 
 		//リップシンクさせる時間幅

@@ -47,6 +47,7 @@ public class MeshBaker : MonoBehaviour
 			reload = false;
 			Vector3 lossyScale = this.transform.lossyScale;
 
+			Destroy(bakedMesh);
 			bakedMesh = new Mesh();
 			skinnedMeshRenderer.BakeMesh(bakedMesh);
 			colider.sharedMesh = null;

@@ -115,6 +115,7 @@ public class RayRaceiver : MonoBehaviour
 		if(timing == Timing.OnStay)
 		{
 			isStay = false;
+			stayTimer = 0;
 			return;
 		}
 

@@ -29,7 +29,7 @@ public class Wrist : MonoBehaviour
 	void Update ()
 	{
 		//差分を計算
-		float def = (target.localRotation.eulerAngles.y - targetStartRotation.y) * rate;
+		float def = Mathf.DeltaAngle(targetStartRotation.y, target.localRotation.eulerAngles.y) * rate;
 
 		//回転させて全力で丸める
 		this.transform.localRotation = Quaternion.Euler(

@@ -37,7 +37,7 @@ public class EventTrigger : MonoBehaviour
     public void OnTriggerEnter(Collider other)
     {
         Debug.Log("Enter");
-        if (timing == Timing.OnStay)
+        if (timing == Timing.OnStay && other.gameObject.layer == 6)
         {
             stayTimer = 0;
             isStay = true;
@@ -68,7 +68,7 @@ public class EventTrigger : MonoBehaviour
     public void OnTriggerExit(Collider other)
     {
         Debug.Log(other.gameObject.layer);
-        if (timing == Timing.OnStay)
+        if (timing == Timing.OnStay && other.gameObject.layer == 6)
         {
             isStay = false;
             return;

@@ -110,7 +110,7 @@ public class MasterData : MonoBehaviour
         List<string> ret = new List<string>();
 
         char[] splitter = "\n".ToCharArray();
-        var temporaryStringArray = csv.text.Split(splitter);
+        var temporaryStringArray = csv.text.Split(splitter, System.StringSplitOptions.RemoveEmptyEntries);
 
         //取り出したデータを1項目ずつリストに格納
         for (var i = 0; i < temporaryStringArray.Length; i++)
@@ -331,7 +331,7 @@ public class MasterData : MonoBehaviour
 
         foreach (KeyValuePair<int, MobTextMasterData> pair in mobTextMaster)
         {
-            if ((pair.Value.id / 1000000) % 1000 == characterID)
+            if ((pair.Value.id / 100000000) % 1000 == characterID && (pair.Value.id / 1000000) % 100 == 0)
             {
                 ret.Add(pair.Value.id, pair.Value);
             }

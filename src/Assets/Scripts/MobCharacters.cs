@@ -334,6 +334,11 @@ public class MobCharacters : CharacterBase
         {
             string[] args = ArgsParser(str);
             CharacterBase target = SarchTaggedCharacter(args[0]);
+            if(target == null)
+            {
+                targetAnimator.SetBool("GoNext", true);
+                return;
+            }
             chaser.target = target.transform;
             chaser.transform.position = target.transform.position;
             chaser.transform.SetParent(transform.parent);
@@ -469,7 +474,7 @@ public class MobCharacters : CharacterBase
     public override void AddDamage(float damage,Vector3 impact)
     {
         //挙動ステートを変更するメソッドを呼ぶ
-        if (HP < 0 || invincibleTime > 0)
+        if (HP <= 0 || invincibleTime > 0)
         {
             return;
         }
@@ -491,6 +496,7 @@ public class MobCharacters : CharacterBase
             targetAnimator.SetInteger("DamageState", 1);
         }
         Debug.Log(damage.ToString() + "damage");
+        HP -= damage;
         if (HP <= 0)
         {
             OnDie();

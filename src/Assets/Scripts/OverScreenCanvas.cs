@@ -83,6 +83,7 @@ public class OverScreenCanvas : MonoBehaviour
     private IEnumerator AlphaIncrease(float duration)
     {
         float time = 0;
+        if (duration <= 0) whiteOut.color = new Color(whiteOut.color.r, whiteOut.color.g, whiteOut.color.b, 1);
         while (time < duration)
         {
             time += Time.deltaTime;

@@ -16,6 +16,7 @@ public class UIPhisicsRayCaster : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
+        hitTarget = null;
         TalkRayCast();
         UIRayCast();
         CheckTriggerDown();

@@ -76,7 +76,6 @@ public class PlayerData : MonoBehaviour
         else
         {
             var format = ReadFlomFile();
-            AllSaveData = JsonMapper.ToObject<Dictionary<string, string>>(format);
             Debug.Log(format.Replace(@"\", "").Replace("\"{", "{").Replace("}\"", "}"));
 
             if (format != "")
@@ -260,9 +259,9 @@ public class PlayerData : MonoBehaviour
             characterJSONs = new Dictionary<string, string>();
             characters = new Dictionary<string, characterDataObject>();
             meta = new Dictionary<string, string>();
-            user.Add("world", "1");
+            user.Add("world", firstWorldNum.ToString());
 
-            dataNum = 1;
+            dataNum = saveDataNumber;
 
             playTime = 0;
 
@@ -458,7 +457,7 @@ public class PlayerData : MonoBehaviour
         Debug.Log(filePath);
         if (File.Exists(filePath))
         {
-            StreamReader sr = new StreamReader(filePath);
+            using StreamReader sr = new StreamReader(filePath);
             var rdata = sr.ReadToEnd();
             sr.Close();
             return rdata;
@@ -471,7 +470,7 @@ public class PlayerData : MonoBehaviour
     }
     void WriteToFile(string data)
     {
-        StreamWriter sw = new StreamWriter(filePath);
+        using StreamWriter sw = new StreamWriter(filePath);
         sw.Write(data);
         sw.Flush();
         sw.Close();

@@ -120,8 +120,8 @@ public class CityCreator : MonoBehaviour
         SetUpMap(MapSqareX, MapSqareY);
 
         //一つは100なので
-        int fieldX = (int)Mathf.Ceil(area.x) / 100;
-        int fieldY = (int)Mathf.Ceil(area.y) / 100;
+        int fieldX = (int)Mathf.Ceil(area.x / 100);
+        int fieldY = (int)Mathf.Ceil(area.y / 100);
         SetUpField(fieldX, fieldY);
 
         CreateMainLoad(area);
@@ -171,8 +171,8 @@ public class CityCreator : MonoBehaviour
         int MapSqareY = ((int)Mathf.Floor(area.y) / 2);
 
         //一つは100なので
-        int fieldX = (int)Mathf.Ceil(area.x) / 100;
-        int fieldY = (int)Mathf.Ceil(area.y) / 100;
+        int fieldX = (int)Mathf.Ceil(area.x / 100);
+        int fieldY = (int)Mathf.Ceil(area.y / 100);
         SetUpField(fieldX, fieldY);
 
         for (int x = 0; x < MapSqareX; x++)
@@ -615,7 +615,7 @@ public class CityCreator : MonoBehaviour
                         {
                             if (load.startPoint.y < lastStart && load.startPoint.y > start)
                             {
-                                lastStart = (int)load.endPoint.y;
+                                lastStart = (int)load.startPoint.y;
                             }
 
                         }
@@ -640,7 +640,7 @@ public class CityCreator : MonoBehaviour
                         {
                             if (load.startPoint.y < lastStart && load.startPoint.y > start)
                             {
-                                lastStart = (int)load.endPoint.y;
+                                lastStart = (int)load.startPoint.y;
                             }
 
                         }
@@ -669,7 +669,7 @@ public class CityCreator : MonoBehaviour
                         {
                             if (load.endPoint.x < lastStart && load.startPoint.x > start)
                             {
-                                lastStart = (int)load.endPoint.x;
+                                lastStart = (int)load.startPoint.x;
                             }
 
                         }
@@ -694,7 +694,7 @@ public class CityCreator : MonoBehaviour
                         {
                             if (load.endPoint.x < lastStart && load.startPoint.x > start)
                             {
-                                lastStart = (int)load.endPoint.x;
+                                lastStart = (int)load.startPoint.x;
                             }
 
                         }
