@@ -150,6 +150,17 @@ public class SceneTests : TestBase
         Assert.Equal(after, target.activeSelf);
     }
 
+    // World 1 started, an EventTrigger to world 2 (0.5 s to stay) at (50, 50, 50).
+    static void StartWithTriggerToWorld2(EventTrigger.Timing timing)
+    {
+        Scenes.Start("JA_JP");
+        var trigger = Box("Trigger", new Vector3(50, 50, 50)).AddComponent<EventTrigger>();
+        Scenes.Set(trigger, "sceneNum", 2);
+        Scenes.Set(trigger, "timing", timing);
+        Scenes.Set(trigger, "stayDuratyion", 0.5f);
+        Host.Step();
+    }
+
     [Theory]
     [InlineData(EventTrigger.Timing.OnEnter, 0, 2, false, "1")]
     [InlineData(EventTrigger.Timing.OnStay, 6, 20, false, "1")]
@@ -158,12 +169,7 @@ public class SceneTests : TestBase
     [InlineData(EventTrigger.Timing.OnExit, 6, 2, true, "2")]
     public void EventTrigger_TimingsAndLayer(EventTrigger.Timing timing, int layer, int frames, bool exit, string world)
     {
-        Scenes.Start("JA_JP");
-        var trigger = Box("Trigger", new Vector3(50, 50, 50)).AddComponent<EventTrigger>();
-        Scenes.Set(trigger, "sceneNum", 2);
-        Scenes.Set(trigger, "timing", timing);
-        Scenes.Set(trigger, "stayDuratyion", 0.5f);
-        Host.Step();
+        StartWithTriggerToWorld2(timing);
         Visit(new Vector3(50, 50, 50), layer, frames, exit);
         Assert.Equal(world, PlayerData.Instance.GetFromUser("world"));
     }
@@ -171,12 +177,7 @@ public class SceneTests : TestBase
     [Fact]
     public void EventTrigger_StayIsNotResetByAnotherObjectPassingThrough()
     {
-        Scenes.Start("JA_JP");
-        var trigger = Box("Trigger", new Vector3(50, 50, 50)).AddComponent<EventTrigger>();
-        Scenes.Set(trigger, "sceneNum", 2);
-        Scenes.Set(trigger, "timing", EventTrigger.Timing.OnStay);
-        Scenes.Set(trigger, "stayDuratyion", 0.5f);
-        Host.Step();
+        StartWithTriggerToWorld2(EventTrigger.Timing.OnStay);
         Box("Mover", new Vector3(50, 50, 50), false, 6);
         Host.Step(20);
         Visit(new Vector3(50, 50, 50), 0, 2, true);
