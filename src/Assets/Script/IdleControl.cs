@@ -467,7 +467,7 @@ public class IdleControl : MonoBehaviour
 		if(hart != null)
 		{
 			hart.volume = AudioManager.Instance.seVolume;
-			hart.maxDistance = base.transform.localScale.x * 2;
+			hart.maxDistance = transform.localScale.x * 2;
 		}
 	}
 }

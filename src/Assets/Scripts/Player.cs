@@ -425,13 +425,13 @@ public class Player : CharacterBase
             if (frame % 2 == 0)
             {
                 OffsetObj.transform.localPosition += new Vector3(0, power * (1 - (durationOrigin - duration) / durationOrigin) / 10, 0);
-                duration -= 0.033333335f;
+                duration -= 1f / 30;
             }
             else
             {
                 OffsetObj.transform.localPosition -= new Vector3(0, power * (1 - (durationOrigin - duration) / durationOrigin) / 10, 0);
             }
-            yield return new WaitForSeconds(0.016666668f);
+            yield return new WaitForSeconds(1f / 60);
         }
         this.OffsetObj.transform.localPosition = Vector3.zero;
     }
@@ -452,7 +452,7 @@ public class Player : CharacterBase
     {
         var rayOrigin = mainCamera.transform.position + new Vector3(0, 0, 0);
         var rayDirection = mainCamera.transform.forward;
-        int mask = 8201;
+        int mask = (1) | (1 << 3) | (1 << 13);
 
         if (Physics.Raycast(new Ray(rayOrigin, rayDirection), out RaycastHit hit, 1000f, mask))
         {

@@ -25,7 +25,7 @@ public class UIPhisicsRayCaster : MonoBehaviour
     void UIRayCast()
     {
         Vector3 start = this.transform.position + new Vector3(0, 0, 0);
-        int layer = 32;
+        int layer = 1 << 5;
         RaycastHit hit;
         bool isHit = Physics.Raycast(
             new Ray(start, this.transform.forward)
@@ -49,7 +49,7 @@ public class UIPhisicsRayCaster : MonoBehaviour
     void TalkRayCast()
     {
         Vector3 start = this.transform.position + new Vector3(0, 0, 0);
-        int layer = 2048;
+        int layer = 1 << 11;
         RaycastHit hit;
         bool isHit = Physics.Raycast(
             new Ray(start, this.transform.forward)
