@@ -318,7 +318,6 @@ public class PlayerData : MonoBehaviour
             }
             else
             {
-                var a = JsonMapper.ToJson(flags);
                 Data.Add("flags", JsonMapper.ToJson(flags));
             }
         //userF
@@ -332,7 +331,6 @@ public class PlayerData : MonoBehaviour
         }
         else
         {
-            var a = JsonMapper.ToJson(user);
             Data.Add("user", JsonMapper.ToJson(user));
         }
         //character
@@ -421,7 +419,6 @@ public class PlayerData : MonoBehaviour
                 meta.Add("world", "0");
             }
             meta.Add("PlayerName", user.ContainsKey("PlayerName") ? user["PlayerName"] : "-------");
-            var a = JsonMapper.ToJson(meta);
             Data.Add("meta", JsonMapper.ToJson(meta));
         }
 
@@ -509,8 +506,7 @@ public class PlayerData : MonoBehaviour
         /// </summary>
         public void LoadJson(string json)
         {
-            var p = new Dictionary<string, string>();
-            p = JsonMapper.ToObject<Dictionary<string, string>>(json);
+            var p = JsonMapper.ToObject<Dictionary<string, string>>(json);
             flags = JsonMapper.ToObject<Dictionary<string, string>>(p["flags"]);
             characterParametors = JsonMapper.ToObject<Dictionary<string, int>>(p["params"]);
         }

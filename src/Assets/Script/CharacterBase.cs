@@ -1366,15 +1366,10 @@ public class CharacterBase : MonoBehaviour
     //現在位置とゴールを比較する　角度差を返す
     protected float GetBetweenAngle(Transform start, Vector2 goal)
     {
-        Vector3 startForward = start.transform.forward;
-
-
         Vector2 forward = new Vector2(start.transform.forward.x, start.transform.forward.z); ;
         Vector2 to = new Vector2(goal.x - start.transform.localPosition.x, goal.y - start.transform.localPosition.z);
 
 
-        float lengthForward = Mathf.Atan2(forward.y, forward.x);
-        float lengthTo = Mathf.Atan2(to.y, to.x);
         return Vector2.Angle(forward, to);
     }
 
@@ -1389,17 +1384,11 @@ public class CharacterBase : MonoBehaviour
 
 
 
-        Vector3 startForward = targetAnimator.transform.forward;
-
-
-
         //誤差修正化済み
         Vector2 forward = new Vector2(targetAnimator.transform.forward.x, targetAnimator.transform.forward.z); ;
         Vector2 to = new Vector2(GoalPosition.x - targetAnimator.transform.localPosition.x, GoalPosition.y - targetAnimator.transform.localPosition.z);
 
 
-        float lengthForward = Mathf.Atan2(forward.y, forward.x);
-        float lengthTo = Mathf.Atan2(to.y, to.x);
         float cross = forward.x * to.y - forward.y * to.x;
 
         float angle = Vector2.Angle(forward, to);

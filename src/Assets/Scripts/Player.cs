@@ -174,7 +174,6 @@ public class Player : CharacterBase
         if (menuTimer < 0.2f) return;
 
         InputManager input = InputManager.instance;
-        Vector3 vector = Vector3.zero;
 
         if (input.AskInput(InputManager.InputType.Esc))
         {

@@ -18,7 +18,6 @@ public class RotationCanceller : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        Vector3 up = gazeTarget.forward;
         Vector2 upV2 = new Vector2(gazeTarget.forward.x, gazeTarget.forward.z);
         float radUp = Mathf.Atan2(upV2.y, upV2.x);
 

@@ -140,7 +140,6 @@ public class CityCreator : MonoBehaviour
             {
                 bool isLoad = false;
 
-                Vector2 p = new Vector2(x, y);
                 if (map[x][y] == (int)MapType.load)
                 {
                     isLoad = true;
@@ -181,7 +180,6 @@ public class CityCreator : MonoBehaviour
             {
                 bool isLoad = false;
 
-                Vector2 p = new Vector2(x, y);
                 if (map[x][y] == (int)MapType.load)
                 {
                     isLoad = true;
@@ -564,25 +562,23 @@ public class CityCreator : MonoBehaviour
     {
         if (!StructureObjectList.ContainsKey(structureIndex))
         {
-            Dictionary<int, Dictionary<int, GameObject>> chunkX = new Dictionary<int, Dictionary<int, GameObject>>();
-            StructureObjectList.Add(structureIndex, chunkX);
+            StructureObjectList.Add(structureIndex, new Dictionary<int, Dictionary<int, GameObject>>());
         }
-        int chunkX1 = (int)x / 100 + 1;
-        int chunkY = (int)y / 100 + 1;
+        int chunkX = x / 100 + 1;
+        int chunkY = y / 100 + 1;
 
-        if (!StructureObjectList[structureIndex].ContainsKey(chunkX1))
+        if (!StructureObjectList[structureIndex].ContainsKey(chunkX))
         {
-            Dictionary<int, GameObject> chunkY1 = new Dictionary<int, GameObject>();
-            StructureObjectList[structureIndex].Add(chunkX1, chunkY1);
+            StructureObjectList[structureIndex].Add(chunkX, new Dictionary<int, GameObject>());
         }
-        if (!StructureObjectList[structureIndex][chunkX1].ContainsKey(chunkY))
+        if (!StructureObjectList[structureIndex][chunkX].ContainsKey(chunkY))
         {
             GameObject parentObj = Instantiate(fieldParentPrefab);
             parentObj.transform.SetParent(this.transform);
-            parentObj.transform.localPosition = new Vector3((chunkX1 - 1) * 100, 0, (chunkY - 1) * 100);
-            StructureObjectList[structureIndex][chunkX1].Add(chunkY, parentObj);
+            parentObj.transform.localPosition = new Vector3((chunkX - 1) * 100, 0, (chunkY - 1) * 100);
+            StructureObjectList[structureIndex][chunkX].Add(chunkY, parentObj);
         }
-        return StructureObjectList[structureIndex][chunkX1][chunkY].transform;
+        return StructureObjectList[structureIndex][chunkX][chunkY].transform;
     }
 
     int CheckNearCross(bool isVirtical, int start, int vector, int startOther)
