@@ -1457,11 +1457,11 @@ public class CharacterBase : MonoBehaviour
         t_footObj.transform.localScale = this.transform.localScale;
 
 
-        var t_asbi = t_footObj.GetComponent<FootPrint>();
+        var t_footPrint = t_footObj.GetComponent<FootPrint>();
 
 
-        t_asbi.targetTransform = trans;
-        t_asbi.charaPosition = this.transform;
+        t_footPrint.targetTransform = trans;
+        t_footPrint.charaPosition = this.transform;
     }
 
 

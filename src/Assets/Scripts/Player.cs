@@ -322,9 +322,9 @@ public class Player : CharacterBase
 
         if (InputManager.instance.GetIsRock()) return;
 
-        Vector3 iL = this.transform.position + new Vector3(0, 0.1f, 0);
+        Vector3 origin = this.transform.position + new Vector3(0, 0.1f, 0);
 
-        Ray ray = new Ray(iL, Vector3.down);
+        Ray ray = new Ray(origin, Vector3.down);
         bool isGrounded = Physics.Raycast(ray, out RaycastHit hit, 0.11f);
         Debug.DrawRay(transform.position + new Vector3(0, 0.1f, 0), Vector3.down * 0.11f, Color.red);
 

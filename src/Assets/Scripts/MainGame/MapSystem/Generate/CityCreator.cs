@@ -330,13 +330,13 @@ public class CityCreator : MonoBehaviour
             }
             if (CheckNearLoad(false, y, startWidth, loadMargin) == false)
             {
-                V_Load virticalLoad = new V_Load();
-                virticalLoad.startPoint = new Vector2(0, y);
-                virticalLoad.endPoint = new Vector2(MapSqareX, y + 4);
-                virticalLoad.rect = new Rect(0, y, MapSqareX, 4);
-                virticalLoad.isVirtical = false;
-                virticalLoad.area = area;
-                loads.Add(virticalLoad);
+                V_Load horizontalLoad = new V_Load();
+                horizontalLoad.startPoint = new Vector2(0, y);
+                horizontalLoad.endPoint = new Vector2(MapSqareX, y + 4);
+                horizontalLoad.rect = new Rect(0, y, MapSqareX, 4);
+                horizontalLoad.isVirtical = false;
+                horizontalLoad.area = area;
+                loads.Add(horizontalLoad);
             }
         }
     }
@@ -511,13 +511,13 @@ public class CityCreator : MonoBehaviour
 
                 if (CheckNearLoadRect(isVartical, startX, startY, endX - startX, endY - startY, 10) == false)
                 {
-                    V_Load virticalLoad = new V_Load();
-                    virticalLoad.startPoint = new Vector2(startX, startY);
-                    virticalLoad.endPoint = new Vector2(endX, endY);
-                    virticalLoad.rect = new Rect(startX, startY, endX - startX, endY - startY);
-                    virticalLoad.isVirtical = isVartical;
-                    virticalLoad.area = area;
-                    subLoads.Add(virticalLoad);
+                    V_Load subLoad = new V_Load();
+                    subLoad.startPoint = new Vector2(startX, startY);
+                    subLoad.endPoint = new Vector2(endX, endY);
+                    subLoad.rect = new Rect(startX, startY, endX - startX, endY - startY);
+                    subLoad.isVirtical = isVartical;
+                    subLoad.area = area;
+                    subLoads.Add(subLoad);
                     return;
                 }
             }
@@ -543,13 +543,13 @@ public class CityCreator : MonoBehaviour
 
                 if (CheckNearLoadRect(isVartical, startX, startY, endX - startX, endY - startY, 10) == false)
                 {
-                    V_Load virticalLoad = new V_Load();
-                    virticalLoad.startPoint = new Vector2(startX, startY);
-                    virticalLoad.endPoint = new Vector2(endX, endY);
-                    virticalLoad.rect = new Rect(startX, startY, endX - startX, endY - startY);
-                    virticalLoad.isVirtical = isVartical;
-                    virticalLoad.area = area;
-                    subLoads.Add(virticalLoad);
+                    V_Load subLoad = new V_Load();
+                    subLoad.startPoint = new Vector2(startX, startY);
+                    subLoad.endPoint = new Vector2(endX, endY);
+                    subLoad.rect = new Rect(startX, startY, endX - startX, endY - startY);
+                    subLoad.isVirtical = isVartical;
+                    subLoad.area = area;
+                    subLoads.Add(subLoad);
                     return;
 
                 }
@@ -848,25 +848,25 @@ public class CityCreator : MonoBehaviour
 
     private void HouseLineCheck(V_Load load, int margin = 0)
     {
-        int lineCount, uppppp;
+        int lineCount, offset;
         if (load.isVirtical == false)
         {
             lineCount = (int)load.rect.width;
-            uppppp = 0;
+            offset = 0;
 
-            int newEject = 0;
+            int otherSideOffset = 0;
 
             while (lineCount > 0)
             {
-                int value = SpawnHouse((int)load.rect.x + uppppp, (int)(load.rect.y + load.rect.height) + margin, Vector2.up);
+                int value = SpawnHouse((int)load.rect.x + offset, (int)(load.rect.y + load.rect.height) + margin, Vector2.up);
                 if (value <= 0)
                 {
                     lineCount--;
-                    uppppp++;
+                    offset++;
                 }
                 else
                 {
-                    uppppp = uppppp + value;
+                    offset = offset + value;
                     lineCount = lineCount - value;
                 }
             }
@@ -874,15 +874,15 @@ public class CityCreator : MonoBehaviour
             lineCount = (int)load.rect.width;
             while (lineCount > 0)
             {
-                int value = SpawnHouse((int)load.rect.x + newEject, (int)(load.rect.y) - margin, Vector2.down);
+                int value = SpawnHouse((int)load.rect.x + otherSideOffset, (int)(load.rect.y) - margin, Vector2.down);
                 if (value <= 0)
                 {
                     lineCount--;
-                    newEject++;
+                    otherSideOffset++;
                 }
                 else
                 {
-                    newEject = newEject + value;
+                    otherSideOffset = otherSideOffset + value;
                     lineCount = lineCount - value;
                 }
             }
@@ -890,19 +890,19 @@ public class CityCreator : MonoBehaviour
         else
         {
             lineCount = (int)load.rect.height;
-            uppppp = 0;
-            int newEject = 0;
+            offset = 0;
+            int otherSideOffset = 0;
             while (lineCount > 0)
             {
-                int value = SpawnHouse((int)load.rect.x + (int)load.rect.width + margin, (int)load.rect.y + uppppp, Vector2.right);
+                int value = SpawnHouse((int)load.rect.x + (int)load.rect.width + margin, (int)load.rect.y + offset, Vector2.right);
                 if (value <= 0)
                 {
                     lineCount--;
-                    uppppp++;
+                    offset++;
                 }
                 else
                 {
-                    uppppp = uppppp + value;
+                    offset = offset + value;
                     lineCount = lineCount - value;
                 }
             }
@@ -910,15 +910,15 @@ public class CityCreator : MonoBehaviour
             lineCount = (int)load.rect.height;
             while (lineCount > 0)
             {
-                int value = SpawnHouse((int)load.rect.x - margin, (int)load.rect.y + newEject, Vector2.left);
+                int value = SpawnHouse((int)load.rect.x - margin, (int)load.rect.y + otherSideOffset, Vector2.left);
                 if (value <= 0)
                 {
                     lineCount--;
-                    newEject++;
+                    otherSideOffset++;
                 }
                 else
                 {
-                    newEject = newEject + value;
+                    otherSideOffset = otherSideOffset + value;
                     lineCount = lineCount - value;
                 }
             }
@@ -928,24 +928,24 @@ public class CityCreator : MonoBehaviour
     //0で失敗
     private int SpawnHouse(int startx, int starty, Vector2 vec)
     {
-        int poyoIndex = UnityEngine.Random.Range(0, Structurs.Count);
+        int structureIndex = UnityEngine.Random.Range(0, Structurs.Count);
         if (vec.y < 0)
         {
-            starty = starty - (int)(Structurs[poyoIndex].size.y / 2);
+            starty = starty - (int)(Structurs[structureIndex].size.y / 2);
         }
         if (vec.x < 0)
         {
-            startx = startx - (int)(Structurs[poyoIndex].size.y / 2);
+            startx = startx - (int)(Structurs[structureIndex].size.y / 2);
         }
 
-        if (SpaceCheck(startx, starty, vec, Structurs[poyoIndex]) == false)
+        if (SpaceCheck(startx, starty, vec, Structurs[structureIndex]) == false)
         {
-            var poyo = Instantiate(Structurs[poyoIndex].gameObject);
-            poyo.transform.SetParent(StructureRoot);
+            var newStructure = Instantiate(Structurs[structureIndex].gameObject);
+            newStructure.transform.SetParent(StructureRoot);
 
-            float vx = (vec.x == 0) ? Structurs[poyoIndex].size.x : Structurs[poyoIndex].size.y;
-            float vy = (vec.x == 0) ? Structurs[poyoIndex].size.y : Structurs[poyoIndex].size.x;
-            poyo.transform.localPosition = new Vector3(startx * 2 + (vx / 2), 0.999f, starty * 2 + (vy / 2));
+            float vx = (vec.x == 0) ? Structurs[structureIndex].size.x : Structurs[structureIndex].size.y;
+            float vy = (vec.x == 0) ? Structurs[structureIndex].size.y : Structurs[structureIndex].size.x;
+            newStructure.transform.localPosition = new Vector3(startx * 2 + (vx / 2), 0.999f, starty * 2 + (vy / 2));
 
             float agl = 0f;
             if (vec == Vector2.up)
@@ -960,15 +960,15 @@ public class CityCreator : MonoBehaviour
             {
                 agl = 90f;
             }
-            poyo.transform.rotation = Quaternion.Euler(0, agl, 0);
+            newStructure.transform.rotation = Quaternion.Euler(0, agl, 0);
 
-            HousePrint(startx, starty, vec, Structurs[poyoIndex], poyoIndex);
+            HousePrint(startx, starty, vec, Structurs[structureIndex], structureIndex);
 
             //親取得
-            var parentTransform = AskStructureParent(poyoIndex, startx * 2, starty * 2);
-            poyo.transform.SetParent(parentTransform);
+            var parentTransform = AskStructureParent(structureIndex, startx * 2, starty * 2);
+            newStructure.transform.SetParent(parentTransform);
 
-            return (vec.x == 0) ? (int)Structurs[poyoIndex].size.x / 2 : (int)Structurs[poyoIndex].size.y / 2;
+            return (vec.x == 0) ? (int)Structurs[structureIndex].size.x / 2 : (int)Structurs[structureIndex].size.y / 2;
         }
         return 0;
     }
@@ -1041,24 +1041,24 @@ public class CityCreator : MonoBehaviour
     //0で失敗
     private int SpawnAcc(int startx, int starty, Vector2 vec)
     {
-        int poyoIndex = UnityEngine.Random.Range(0, accesory.Count);
+        int structureIndex = UnityEngine.Random.Range(0, accesory.Count);
         if (vec.y < 0)
         {
-            starty = starty - (int)(accesory[poyoIndex].size.y / 2);
+            starty = starty - (int)(accesory[structureIndex].size.y / 2);
         }
         if (vec.x < 0)
         {
-            startx = startx - (int)(accesory[poyoIndex].size.y / 2);
+            startx = startx - (int)(accesory[structureIndex].size.y / 2);
         }
 
-        if (SpaceCheck(startx, starty, vec, accesory[poyoIndex]) == false)
+        if (SpaceCheck(startx, starty, vec, accesory[structureIndex]) == false)
         {
-            var poyo = Instantiate(accesory[poyoIndex].gameObject);
-            poyo.transform.SetParent(StructureRoot);
+            var newStructure = Instantiate(accesory[structureIndex].gameObject);
+            newStructure.transform.SetParent(StructureRoot);
 
-            float vx = (vec.x == 0) ? accesory[poyoIndex].size.x : accesory[poyoIndex].size.y;
-            float vy = (vec.x == 0) ? accesory[poyoIndex].size.y : accesory[poyoIndex].size.x;
-            poyo.transform.localPosition = new Vector3(startx * 2 + (vx / 2), 0.999f, starty * 2 + (vy / 2));
+            float vx = (vec.x == 0) ? accesory[structureIndex].size.x : accesory[structureIndex].size.y;
+            float vy = (vec.x == 0) ? accesory[structureIndex].size.y : accesory[structureIndex].size.x;
+            newStructure.transform.localPosition = new Vector3(startx * 2 + (vx / 2), 0.999f, starty * 2 + (vy / 2));
 
             float agl = 0f;
             if (vec == Vector2.up)
@@ -1073,11 +1073,11 @@ public class CityCreator : MonoBehaviour
             {
                 agl = 90f;
             }
-            poyo.transform.rotation = Quaternion.Euler(0, agl, 0);
+            newStructure.transform.rotation = Quaternion.Euler(0, agl, 0);
 
-            HousePrint(startx, starty, vec, accesory[poyoIndex], poyoIndex);
+            HousePrint(startx, starty, vec, accesory[structureIndex], structureIndex);
 
-            return (vec.x == 0) ? (int)accesory[poyoIndex].size.x / 2 : (int)accesory[poyoIndex].size.y / 2;
+            return (vec.x == 0) ? (int)accesory[structureIndex].size.x / 2 : (int)accesory[structureIndex].size.y / 2;
         }
         return 0;
     }
