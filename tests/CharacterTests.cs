@@ -27,7 +27,7 @@ public class CharacterTests : TestBase
     static Animator Anim(CharacterBase c) => c.GetComponent<Animator>();
 
     [Fact]
-    public void Job19_StartWalkTurnsToTheGoalWalksAndEndsWithGoNext()
+    public void StartWalkTurnsToTheGoalWalksAndEndsWithGoNext()
     {
         CharacterBase c = Character(Vector3.zero, yaw: 90f);
         Host.Step(1);
@@ -142,7 +142,7 @@ public class CharacterTests : TestBase
     }
 
     [Fact]
-    public void Job20_SavedCharacterKeepsLoveFatigueHateAcrossSaveAndLoad()
+    public void SavedCharacterKeepsLoveFatigueHateAcrossSaveAndLoad()
     {
         PlayerData data = LoadedData();
         CharacterBase mina = Character(Vector3.zero, save: true);

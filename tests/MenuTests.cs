@@ -27,7 +27,7 @@ public class MenuTests : TestBase
     static List<string> Windows => Scenes.OpenWindows();
 
     [Fact]
-    public void Job8_EscOpensTheMenuOnThePlayerCanvasAndLocksInput_EscAndCloseCloseIt()
+    public void EscOpensTheMenuOnThePlayerCanvasAndLocksInput_EscAndCloseCloseIt()
     {
         Scenes.Start("JA_JP");
         Esc();
@@ -62,7 +62,7 @@ public class MenuTests : TestBase
     }
 
     [Fact]
-    public void Job9_VolumeBarPlusAndMinusSetTheSEVolume()
+    public void VolumeBarPlusAndMinusSetTheSEVolume()
     {
         OpenMenu("Option");
         Scenes.Click("Plus");
@@ -90,7 +90,7 @@ public class MenuTests : TestBase
     }
 
     [Fact]
-    public void Job11_GameEndShowsTheDialogWithMasterTexts_NoClosesYesQuits()
+    public void GameEndShowsTheDialogWithMasterTexts_NoClosesYesQuits()
     {
         OpenMenu("GameEnd");
         By2Dialog dialog = Scenes.root.GetComponentInChildren<By2Dialog>();

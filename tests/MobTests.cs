@@ -30,7 +30,7 @@ public class MobTests : TestBase
     }
 
     [Fact]
-    public void Job21_SpawnerSpawnsAMobByThePlayerThatDespawnsFarAway()
+    public void SpawnerSpawnsAMobByThePlayerThatDespawnsFarAway()
     {
         Scenes.Start("JA_JP");
         for (int i = 0; i < 300 && GameScene.instance.characters.Count == 0; i++) Host.Step(1);

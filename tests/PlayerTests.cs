@@ -46,10 +46,10 @@ public class PlayerTests : TestBase
 
     Transform Part(string name) => player.GetComponentsInChildren<Transform>(true).First(t => t.name == name);
 
-    // ---- job 4: movement ----
+    // ---- movement ----
 
     [Fact]
-    public void Job4_HoldingWWalksAlongTheCamera()
+    public void HoldingWWalksAlongTheCamera()
     {
         Start();
         Hold(30, KeyCode.W);
@@ -139,7 +139,7 @@ public class PlayerTests : TestBase
         Assert.Equal(Vector3.zero, player.OffsetObj.transform.localPosition);
     }
 
-    // ---- job 5: jump and gravity ----
+    // ---- jump and gravity ----
 
     float Jump(int pressAgainAt = -1)
     {
@@ -158,7 +158,7 @@ public class PlayerTests : TestBase
     }
 
     [Fact]
-    public void Job5_SpaceJumpsAndThePlayerLandsAgain()
+    public void SpaceJumpsAndThePlayerLandsAgain()
     {
         Start();
         float top = Jump();
@@ -176,10 +176,10 @@ public class PlayerTests : TestBase
         Assert.Equal(0f, Pos.y, 4);
     }
 
-    // ---- job 6: grab and VR position ----
+    // ---- grab and VR position ----
 
     [Fact]
-    public void Job6_GrabHoldsThePlayerAtTheGrabberAndReleaseLetsItFall()
+    public void GrabHoldsThePlayerAtTheGrabberAndReleaseLetsItFall()
     {
         Start();
         var hand = new GameObject("Grabber");
@@ -255,10 +255,10 @@ public class PlayerTests : TestBase
         Assert.True(camera.activeSelf);
     }
 
-    // ---- job 7: death ----
+    // ---- death ----
 
     [Fact]
-    public void Job7_DeathBlacksOutRedPlaysBornBreakAndReloadsTheWorld()
+    public void DeathBlacksOutRedPlaysBornBreakAndReloadsTheWorld()
     {
         Start();
         GameScene before = GameScene.instance;
@@ -294,7 +294,7 @@ public class PlayerTests : TestBase
         Assert.False(Scenes.whiteOut.isActiveAndEnabled);
     }
 
-    // ---- job 25: ray receivers ----
+    // ---- ray receivers ----
 
     Animator Receiver(RayRaceiver.Timing timing, RayRaceiver.ParamType type, string value, int layer = 13)
     {
@@ -311,7 +311,7 @@ public class PlayerTests : TestBase
     }
 
     [Fact]
-    public void Job25_LookingAtALayer13ReceiverSetsItsParameter()
+    public void LookingAtALayer13ReceiverSetsItsParameter()
     {
         Start();
         Animator a = Receiver(RayRaceiver.Timing.OnEnter, RayRaceiver.ParamType.boolType, "true");
@@ -353,10 +353,10 @@ public class PlayerTests : TestBase
         Assert.Equal(0f, a.GetFloat("Hover"));
     }
 
-    // ---- job 26: VR pointer ----
+    // ---- VR pointer ----
 
     [Fact]
-    public void Job26_PointerShowsOnAUIButtonAndGrabReleaseClicksIt()
+    public void PointerShowsOnAUIButtonAndGrabReleaseClicksIt()
     {
         Start();
         GameObject target = Box("OK", new Vector3(0, 1.6f, 3), 5);

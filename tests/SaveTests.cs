@@ -28,7 +28,7 @@ public class SaveTests : TestBase
     }
 
     [Fact]
-    public void Job10_SaveLoadAndDeleteASlotThroughTheSaveDataWindow()
+    public void SaveLoadAndDeleteASlotThroughTheSaveDataWindow()
     {
         Scenes.Start("JA_JP");
         Data.WriteToFlags(3, true);

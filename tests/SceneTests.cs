@@ -21,7 +21,7 @@ public class SceneTests : TestBase
     [Theory]
     [InlineData("JA_JP", "はじまりの町", "はい")]
     [InlineData("EN_US", "Starting Town", "Yes")]
-    public void Job1_StartUp_NoHeadsetMastersSaveFileAndSlot1World(string lang, string world1, string yes)
+    public void StartUp_NoHeadsetMastersSaveFileAndSlot1World(string lang, string world1, string yes)
     {
         InputManager.isVR = true;
         Scenes.Start(lang);
@@ -45,7 +45,7 @@ public class SceneTests : TestBase
     }
 
     [Fact]
-    public void Job2_SceneChangeById_BlacksOutSwapsTheWorldKeepsDayTimeAndResetsLocks()
+    public void SceneChangeById_BlacksOutSwapsTheWorldKeepsDayTimeAndResetsLocks()
     {
         Scenes.Start("JA_JP");
         GameScene old = GameScene.instance;
@@ -96,7 +96,7 @@ public class SceneTests : TestBase
     }
 
     [Fact]
-    public void Job3_TeleporterMovesThePlayer_ActivateTriggerActivates_EventTriggerChangesWorld()
+    public void TeleporterMovesThePlayer_ActivateTriggerActivates_EventTriggerChangesWorld()
     {
         Scenes.Start("JA_JP");
         var lamp = new GameObject("Lamp");
@@ -186,7 +186,7 @@ public class SceneTests : TestBase
     }
 
     [Fact]
-    public void Job29_DayTimeRunsAndIsSavedAndRestoredWithLightControl()
+    public void DayTimeRunsAndIsSavedAndRestoredWithLightControl()
     {
         Scenes.Start("JA_JP");
         GameScene.instance.dayTime = 1019.5f;

@@ -43,7 +43,7 @@ public class WorldObjectTests : TestBase
     }
 
     [Fact]
-    public void Job22_FastDamageAreaDamagesTheCharacterItHits()
+    public void FastDamageAreaDamagesTheCharacterItHits()
     {
         NewWorld();
         CharacterBase target = Character(new Vector3(4, 0, 0));
@@ -92,7 +92,7 @@ public class WorldObjectTests : TestBase
     }
 
     [Fact]
-    public void Job23_StructureBreaksOnALayer12TriggerAndLeavesGameScene()
+    public void StructureBreaksOnALayer12TriggerAndLeavesGameScene()
     {
         NewWorld();
         GameObject rubble = Host.CreatePrefab("Rubble");
